@@ -1,0 +1,130 @@
+using System.Net;
+using ElectronSharp.API;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.JSInterop;
+using NLog;
+using BellaVik.Entities;
+using TAIGO.ECore;
+using TAIGO.ECore.Entities;
+using TAIGO.ECore.Services;
+using TAIGO.ECore.Utilities;
+
+namespace BellaVik.Components.DefaultComponents;
+
+/// <summary>
+/// Optional mod toggles for the first server, sorted by name. The fragment stays null, so the list
+/// stays empty, when the server list is missing or empty.
+/// </summary>
+public class SettingsModsComponent : ComponentBase
+{
+    private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
+    [Inject] private IJSRuntime JSRuntime { get; set; }
+
+    private RenderFragment RenderFragment { get; set; }
+
+    protected override void BuildRenderTree(RenderTreeBuilder builder)
+    {
+        builder.OpenElement(0, "div");
+        builder.AddAttribute(1, "class", "box");
+        builder.AddMarkupContent(2, "<div class=\"mods-tab-header\">Управление модами</div>\n    ");
+        builder.OpenElement(3, "div");
+        builder.AddAttribute(4, "class", "mods");
+        builder.AddContent(5, RenderFragment);
+        builder.CloseElement();
+        builder.CloseElement();
+    }
+
+    protected override async Task OnInitializedAsync()
+    {
+        var response = await TAIGO.ECore.ApiClient.GetAsync("api/servers", false);
+        if (response.StatusCode != HttpStatusCode.OK)
+        {
+            Logger.Error("Error connect to server");
+            return;
+        }
+
+        var servers = Utils.toObject<List<ClientServer>>(response.Content);
+
+        if (servers.Count == 0)
+        {
+            Logger.Error("Servers is null");
+        }
+        else
+        {
+            var server = servers.First();
+            
+            var modsClient = await OptionModsService.GetModsAsync(server.Id);
+            // The mod list is fetched once; the fragment below and the click handlers capture it
+            // together with server.
+            var mods = modsClient;
+
+            RenderFragment = builder =>
+            {
+                foreach (var mod in mods.OrderBy(e => e.Name))
+                {
+                    builder.OpenElement(0, "div");
+                    builder.AddAttribute(1, "class", "mod");
+                    builder.OpenElement(2, "div");
+                    builder.AddAttribute(3, "class", "about");
+                    builder.OpenElement(4, "div");
+                    builder.AddAttribute(5, "class", "mod-name");
+                    builder.AddContent(6, mod.Name);
+                    builder.CloseElement();
+                    builder.AddMarkupContent(7, "\n                        ");
+                    builder.OpenElement(8, "div");
+                    builder.AddAttribute(9, "class", "mod-desc");
+                    builder.AddContent(10, mod.Description);
+                    builder.CloseElement();
+                    builder.CloseElement();
+                    builder.AddMarkupContent(11, "\n\n                    ");
+                    builder.OpenElement(12, "div");
+                    builder.AddAttribute(13, "class", "toggle");
+                    // A new random suffix is made on every render so each checkbox and its label
+                    // share an id that no other row uses. The ids therefore change between
+                    // renders.
+                    var modRandomName = TAIGO.ECore.Utilities.StringUtils.RandomString(8, false);
+
+                    // The initial checked state comes only from ActiveInDefault, not from a state
+                    // the user set earlier, so the box can look different from the saved state
+                    // after reopening.
+                    if (mod.ActiveInDefault)
+                    {
+                        builder.OpenElement(14, "input");
+                        builder.AddAttribute(15, "type", "checkbox");
+                        builder.AddAttribute(16, "id", "dark-mode-" + modRandomName);
+                        builder.AddAttribute(17, "class", "input");
+                        builder.AddAttribute(18, "checked");
+                        // A checked box sends false on click and an unchecked box sends true. The
+                        // state sent is fixed when the fragment renders, so clicking the same box
+                        // again sends the same value.
+                        builder.AddAttribute(20, "onclick", EventCallback.Factory.Create(this, async () =>
+                            await OptionModsService.SetModStateAsync(server.Id, mod.Name, false)));
+                        builder.CloseElement();
+                    }
+                    else
+                    {
+                        builder.OpenElement(21, "input");
+                        builder.AddAttribute(22, "type", "checkbox");
+                        builder.AddAttribute(23, "id", "dark-mode-" + modRandomName);
+                        builder.AddAttribute(24, "class", "input");
+                        builder.AddAttribute(26, "onclick", EventCallback.Factory.Create(this, async () =>
+                            await OptionModsService.SetModStateAsync(server.Id, mod.Name, true)));
+                        builder.CloseElement();
+                    }
+
+                    // The label points at the input through the shared random id, so a click on
+                    // the toggle graphic acts as a click on the hidden checkbox.
+                    builder.OpenElement(27, "label");
+                    builder.AddAttribute(28, "for", "dark-mode-" + modRandomName);
+                    builder.AddAttribute(29, "class", "label");
+                    builder.AddMarkupContent(30, "<div class=\"circle\"></div>");
+                    builder.CloseElement();
+
+                    builder.CloseElement();
+                    builder.CloseElement();
+                }
+            };
+        }
+    }
+}
