@@ -42,11 +42,10 @@ public class NewsComponent : ComponentBase
             // and nothing is logged.
             if (response.StatusCode != HttpStatusCode.OK) return;
 
+            // Parsed before the fragment is built, so bad data fails inside the catch below.
+            var news = Utils.toObject<List<DiscordNews>>(response.Content);
             RenderFragment = builder =>
             {
-                // Deserialising inside the fragment repeats the parse on every render, and a
-                // failure here is thrown during rendering, outside the catch below.
-                var news = Utils.toObject<List<DiscordNews>>(response.Content);
                 // Entries with an empty or whitespace description are skipped, so entries with no
                 // text never appear.
                 foreach (var newsDiscordMessage in news.Where(newsDiscordMessage =>
@@ -58,8 +57,8 @@ public class NewsComponent : ComponentBase
                     builder.AddAttribute(3, "class", "date");
                     builder.OpenElement(4, "span");
                     builder.AddAttribute(5, "class", "date-text");
-                    // "hh" is the 12-hour clock with no AM/PM marker, so 14:30 shows as 02:30.
-                    builder.AddContent(6, newsDiscordMessage.published.ToLocalTime().ToString("dd.MM.yyyy hh:mm"));
+                    // "HH" is the 24-hour clock, so 14:30 shows as 14:30.
+                    builder.AddContent(6, newsDiscordMessage.published.ToLocalTime().ToString("dd.MM.yyyy HH:mm"));
                     builder.CloseElement();
                     builder.CloseElement();
                     builder.AddMarkupContent(7, "\n                            ");

@@ -15,7 +15,6 @@ using ProjBobcat.DefaultComponent.Authenticator;
 using ProjBobcat.DefaultComponent.Launch;
 using BellaVik.Components.DefaultComponents;
 using BellaVik.Entities;
-using BellaVik.Utilities;
 using TAIGO.ECore.Utilities;
 using ProjBobcat.Class.Model.LauncherAccount;
 using ProjBobcat.Class.Model;
@@ -239,12 +238,12 @@ public class Home : ComponentBase
     }
 
     /// <summary>
-    /// Strings shorter than max+3 are returned whole; longer ones keep max-3 characters plus "...".
+    /// Strings of up to max characters are returned whole; longer ones keep max-3 characters plus "...".
     /// Example with max 20: a 30-character status becomes 17 characters and "...", 20 in all.
     /// </summary>
     private string SetMaxStringLenght(string str, int max)
     {
-        if (str.Length - 3 < max)
+        if (str.Length <= max)
             return str;
         return str.Substring(0, max-3) + "...";
     }
