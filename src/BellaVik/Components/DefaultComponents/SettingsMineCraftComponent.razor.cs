@@ -25,10 +25,9 @@ public class SettingsMineCraftComponent : ComponentBase
     private List<string> Assemblies { get; set; } = new List<string>();
     private long _total;
     /// <summary>
-    /// Starts at 1 rather than 0, so before memory.data is read the label shows one step in MB
-    /// instead of AUTO.
+    /// Starts at 0, so with no memory.data the label shows AUTO, as the launch uses its default.
     /// </summary>
-    private long _memory = 1;
+    private long _memory = 0;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {

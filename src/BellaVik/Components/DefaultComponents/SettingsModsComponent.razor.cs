@@ -58,6 +58,10 @@ public class SettingsModsComponent : ComponentBase
             // The mod list is fetched once; the fragment below and the click handlers capture it
             // together with server.
             var mods = modsClient;
+            // The states saved in mods.data, read once before the fragment is built.
+            var saved = File.Exists("mods.data")
+                ? Utils.toObject<List<ModsFile>>(await File.ReadAllTextAsync("mods.data"))
+                : new List<ModsFile>();
 
             RenderFragment = builder =>
             {
@@ -85,33 +89,17 @@ public class SettingsModsComponent : ComponentBase
                     // renders.
                     var modRandomName = TAIGO.ECore.Utilities.StringUtils.RandomString(8, false);
 
-                    // The initial checked state comes only from ActiveInDefault, not from a state
-                    // the user set earlier, so the box can look different from the saved state
-                    // after reopening.
-                    if (mod.ActiveInDefault)
-                    {
-                        builder.OpenElement(14, "input");
-                        builder.AddAttribute(15, "type", "checkbox");
-                        builder.AddAttribute(16, "id", "dark-mode-" + modRandomName);
-                        builder.AddAttribute(17, "class", "input");
-                        builder.AddAttribute(18, "checked");
-                        // A checked box sends false on click and an unchecked box sends true. The
-                        // state sent is fixed when the fragment renders, so clicking the same box
-                        // again sends the same value.
-                        builder.AddAttribute(20, "onclick", EventCallback.Factory.Create(this, async () =>
-                            await OptionModsService.SetModStateAsync(server.Id, mod.Name, false)));
-                        builder.CloseElement();
-                    }
-                    else
-                    {
-                        builder.OpenElement(21, "input");
-                        builder.AddAttribute(22, "type", "checkbox");
-                        builder.AddAttribute(23, "id", "dark-mode-" + modRandomName);
-                        builder.AddAttribute(24, "class", "input");
-                        builder.AddAttribute(26, "onclick", EventCallback.Factory.Create(this, async () =>
-                            await OptionModsService.SetModStateAsync(server.Id, mod.Name, true)));
-                        builder.CloseElement();
-                    }
+                    // The box starts from the state saved in mods.data, or from ActiveInDefault
+                    // when none is saved.
+                    builder.OpenElement(14, "input");
+                    builder.AddAttribute(15, "type", "checkbox");
+                    builder.AddAttribute(16, "id", "dark-mode-" + modRandomName);
+                    builder.AddAttribute(17, "class", "input");
+                    builder.AddAttribute(18, "checked", saved.FirstOrDefault(e => e.jar == mod.jar)?.Enable ?? mod.ActiveInDefault);
+                    // Each change sends the box's new state, so clicking it again sends the other value.
+                    builder.AddAttribute(20, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, async e =>
+                        await OptionModsService.SetModStateAsync(server.Id, mod.Name, (bool)e.Value)));
+                    builder.CloseElement();
 
                     // The label points at the input through the shared random id, so a click on
                     // the toggle graphic acts as a click on the hidden checkbox.
