@@ -102,7 +102,7 @@ namespace TAIGO.ECore.Installers
         {
             var server = Settings.Server;
             var assembly = await AssembliesService.GetAssemblyAsync(server.Id) ?? server.Assemblies.FirstOrDefault();
-            string[] stages = { "Checking the game files", $"Downloading assembly {assembly}", "Starting the game" };
+            string[] stages = { "Checking the game data", $"Downloading assembly {assembly}", "Starting the game" };
             for (var stage = 1; stage <= stages.Length; stage++)
             {
                 for (var progress = 0; progress <= 100; progress += 50)
