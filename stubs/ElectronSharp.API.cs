@@ -94,29 +94,29 @@ namespace ElectronSharp.API.Entities
 
     public class WebPreferences
     {
-        public bool DevTools { get; set; } = true;
+        public bool DevTools { get; set; }
     }
 
     public class OpenDialogOptions
     {
-        public OpenDialogProperty[] Properties { get; set; } = Array.Empty<OpenDialogProperty>();
+        public OpenDialogProperty[] Properties { get; set; }
     }
 
     public class BrowserWindowOptions
     {
         public bool Center { get; set; }
         public bool Fullscreen { get; set; }
-        public bool Frame { get; set; } = true;
-        public int Width { get; set; } = 800;
-        public int Height { get; set; } = 600;
-        public bool Fullscreenable { get; set; } = true;
+        public bool Frame { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool Fullscreenable { get; set; }
         public string Icon { get; set; }
-        public bool Resizable { get; set; } = true;
+        public bool Resizable { get; set; }
         public bool Transparent { get; set; }
         public bool AutoHideMenuBar { get; set; }
         public TitleBarStyle TitleBarStyle { get; set; }
         public string Title { get; set; }
-        public bool Maximizable { get; set; } = true;
-        public WebPreferences WebPreferences { get; set; } = new();
+        public bool Maximizable { get; set; }
+        public WebPreferences WebPreferences { get; set; }
     }
 }

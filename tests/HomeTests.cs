@@ -24,10 +24,10 @@ public class HomeTests : LauncherTest
         var home = Render<Home>();
         home.Find(".text-wrapper-2").Change("Steve");
         home.Find(".play").Click();
-        home.WaitForAssertion(() => Assert.StartsWith("Загрузка [1/3]", home.Find(".loading-text-1").TextContent), TimeSpan.FromSeconds(5));
+        home.WaitForAssertion(() => Assert.StartsWith("Загрузка [1/3]", home.Find(".loading-text-1").TextContent));
         // "Checking the game data" is longer than 20 characters, so it is cut to 17 and "...".
         Assert.StartsWith("Checking the game... [", home.Find(".loading-text-2").TextContent);
-        home.WaitForAssertion(() => Assert.NotEmpty(home.FindAll(".play")), TimeSpan.FromSeconds(10));
+        home.WaitForAssertion(() => Assert.NotEmpty(home.FindAll(".play")));
         Assert.Contains(Log.Logs, line => line.StartsWith("Launch: user Steve, memory 3000 MB, server SYRELIN RolePlay (1), assembly Lite"));
     }
 

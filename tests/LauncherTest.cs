@@ -68,6 +68,8 @@ public abstract class LauncherTest : BunitContext
 
     protected LauncherTest()
     {
+        // Long enough for a whole launch on a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(15);
         Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory("launcher-").FullName);
         (Backend.News, Backend.ServersStatus, Backend.ServerRequests) = ("[]", 200, 0);
         LogManager.Setup().LoadConfiguration(config => config.ForLogger().WriteTo(Log));

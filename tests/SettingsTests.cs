@@ -16,9 +16,9 @@ public class SettingsTests : LauncherTest
         Assert.Contains("window: loads http://localhost:5000/settings", Output.ToString());
 
         var settings = Render<Settings>();
-        settings.FindAll(".tab")[1].Click();
+        await settings.FindAll(".tab")[1].ClickAsync(new());
         settings.WaitForAssertion(() => Assert.Equal(2, settings.FindAll(".mod").Count));
-        settings.FindAll(".tab")[0].Click();
+        await settings.FindAll(".tab")[0].ClickAsync(new());
         Assert.NotEmpty(settings.FindAll(".memory-text"));
         await settings.Find(".title-bar .settings").ClickAsync(new());
         Assert.Contains("window: loads http://localhost:5000/\n", Output.ToString().ReplaceLineEndings("\n"));
