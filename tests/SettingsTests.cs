@@ -21,7 +21,9 @@ public class SettingsTests : LauncherTest
         await settings.FindAll(".tab")[0].ClickAsync(new());
         Assert.NotEmpty(settings.FindAll(".memory-text"));
         await settings.Find(".title-bar .settings").ClickAsync(new());
-        Assert.Contains("window: loads http://localhost:5000/\n", Output.ToString().ReplaceLineEndings("\n"));
+        await settings.FindAll(".window-button")[0].ClickAsync(new());
+        await settings.FindAll(".window-button")[1].ClickAsync(new());
+        Assert.Contains("window: loads http://localhost:5000/\nwindow: minimises\nwindow: closes", Output.ToString().ReplaceLineEndings("\n"));
     }
 
     [Fact]
