@@ -28,6 +28,11 @@ public class HomeTests : LauncherTest
         // "Checking the game data" is longer than 20 characters, so it is cut to 17 and "...".
         Assert.StartsWith("Checking the game... [", home.Find(".loading-text-2").TextContent);
         home.WaitForAssertion(() => Assert.NotEmpty(home.FindAll(".play")));
+        // Once the launch has ended, the page is no longer re-rendered every 500 ms.
+        Thread.Sleep(600);
+        var renders = home.RenderCount;
+        Thread.Sleep(1100);
+        Assert.Equal(renders, home.RenderCount);
         Assert.Contains(Log.Logs, line => line.StartsWith("Launch: user Steve, memory 3000 MB, server SYRELIN RolePlay (1), assembly Lite"));
     }
 

@@ -133,6 +133,8 @@ public class Home : ComponentBase
     {
         new Task(async () =>
         {
+            // Set when the launch ends, by either way out, so the refresh loop below stops.
+            var launchEnded = false;
             try
             {
                 // An empty or whitespace nickname ends the launch quietly before any request is
@@ -160,10 +162,10 @@ public class Home : ComponentBase
                 // Only the first server in the list is launched.
                 var server = servers.First();
                 // Re-renders every 500 ms so Header and Message set by the progress callback
-                // appear on screen; the loop has no exit condition.
+                // appear on screen, until the launch ends.
                 var refresh = new Task(async () =>
                 {
-                    while (true)
+                    while (!launchEnded)
                     {
                         await InvokeAsync(StateHasChanged);
                         await Task.Delay(500);
@@ -173,14 +175,15 @@ public class Home : ComponentBase
                 IProgress<MDownloadProgress> progress =
                     new Progress<MDownloadProgress>(p =>
                 {
-                    // Skips a report whose status and percent read the same as the shown message.
-                    if (Message == $"{p.Status} {p.Progress}%")
+                    // The speed part is added only when it is present; otherwise the bracket
+                    // closes right after the percent.
+                    var message = $"{SetMaxStringLenght(p.Status, 20)} [{Math.Round(p.Progress, 1)}%" + (p.Speed != null ? " - " + p.Speed + "]" : "]");
+                    // Skips a report that reads the same as the shown message.
+                    if (Message == message)
                         return;
                     // Example: stage 2 of 5 with total 37.46 gives "[2/5] 37.5%".
                     Header = $"[{p.Stage}/{p.TotalStages}] {Math.Round(p.TotalProgress, 1)}%";
-                    // The speed part is added only when it is present; otherwise the bracket
-                    // closes right after the percent.
-                    Message = $"{SetMaxStringLenght(p.Status, 20)} [{Math.Round(p.Progress, 1)}%" + (p.Speed != null ? " - " + p.Speed + "]" : "]");
+                    Message = message;
                 });
                 
                 // Memory defaults to 2048; memory.data replaces it only when it parses as a whole
@@ -222,11 +225,13 @@ public class Home : ComponentBase
                 };
                 // The button is restored only after StartAsync returns.
                 await instance.StartAsync();
+                launchEnded = true;
                 await SetDefaultButton();
                 refresh.Dispose();
             }
             catch (Exception e)
             {
+                launchEnded = true;
                 // Errors are written to both the console and the log before the play button comes
                 // back.
                 Console.WriteLine(e);
