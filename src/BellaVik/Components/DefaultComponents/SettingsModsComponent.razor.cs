@@ -54,10 +54,9 @@ public class SettingsModsComponent : ComponentBase
         {
             var server = servers.First();
             
-            var modsClient = await OptionModsService.GetModsAsync(server.Id);
             // The mod list is fetched once; the fragment below and the click handlers capture it
             // together with server.
-            var mods = modsClient;
+            var mods = await OptionModsService.GetModsAsync(server.Id);
             // The states saved in mods.data, read once before the fragment is built.
             var saved = File.Exists("mods.data")
                 ? Utils.toObject<List<ModsFile>>(await File.ReadAllTextAsync("mods.data"))

@@ -105,8 +105,7 @@ public class Home : ComponentBase
         {
             return;
         }
-        var content = await File.ReadAllTextAsync(file);
-        username = content;
+        username = await File.ReadAllTextAsync(file);
 
     }
 
