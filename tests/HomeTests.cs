@@ -49,7 +49,7 @@ public class HomeTests : LauncherTest
         home.Find(".text-wrapper-2").Change("Steve");
         home.Find(".play").Click();
         home.WaitForAssertion(() => Assert.Contains("Error connect to server", Log.Logs));
-        Assert.NotEmpty(home.FindAll(".play"));
+        home.WaitForAssertion(() => Assert.NotEmpty(home.FindAll(".play")));
     }
 
     [Fact]
