@@ -176,7 +176,7 @@ public class Home : ComponentBase
                 {
                     // The speed part is added only when it is present; otherwise the bracket
                     // closes right after the percent.
-                    var message = $"{SetMaxStringLenght(p.Status, 20)} [{Math.Round(p.Progress, 1)}%" + (p.Speed != null ? " - " + p.Speed + "]" : "]");
+                    var message = $"{SetMaxStringLength(p.Status, 20)} [{Math.Round(p.Progress, 1)}%" + (p.Speed != null ? " - " + p.Speed + "]" : "]");
                     // Skips a report that reads the same as the shown message.
                     if (Message == message)
                         return;
@@ -245,7 +245,7 @@ public class Home : ComponentBase
     /// Strings of up to max characters are returned whole; longer ones keep max-3 characters plus "...".
     /// Example with max 20: a 30-character status becomes 17 characters and "...", 20 in all.
     /// </summary>
-    private string SetMaxStringLenght(string str, int max)
+    private string SetMaxStringLength(string str, int max)
     {
         if (str.Length <= max)
             return str;
